@@ -477,7 +477,7 @@ public class PlayerController : MonoBehaviour {
 
 			// These set the first spawn points for cars that stream in during play.
 			gameDrawLastZ [0] = gameDrawMinZ [0] + GameDrawOneCarGetRandZ ();
-			gameDrawMinZ [1] = gameDrawMinZ [1] - GameDrawOneCarGetRandZ ();
+			gameDrawLastZ [1] = gameDrawMinZ [1] - GameDrawOneCarGetRandZ ();
         }
     }
 
