@@ -120,7 +120,7 @@ namespace UnityEngine
 		private static float Degrees (float mRadians)
 		{
 			float tempDegrees = (float)Math.Round (mRadians * Mathf.Rad2Deg, 4) % 360;
-			return tempDegrees < 0 ? tempDegrees + 360 : tempDegrees;
+			return tempDegrees < 0 ? tempDegrees + 360 : Math.Abs (tempDegrees);
 		}
 	}
 
