@@ -303,7 +303,7 @@ namespace UnityEngine
 		internal static List<KeyValuePair<Object, float>> destroyQueue = new List<KeyValuePair<Object, float>> ();
 		private static HashSet<(SphereCollider, SphereCollider)> touching = new HashSet<(SphereCollider, SphereCollider)> ();
 		private static Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo> ();
-		public static int frameCount { get; private set; }
+		private static int frameCount;
 
 		// One frame of the player loop, Time.deltaTime long.
 		public static void RunFrame (float mDeltaTime)
