@@ -26,17 +26,19 @@ public static class CloudStore
 {
 	public static string folder = "cloud";
 
+	private static string FilePath { get { return Path.Combine (folder, "Cloud.txt"); } }
+
 	public static string GetString (string mKey)
 	{
-		KeyValueFile.Read (Path.Combine (folder, "Cloud.txt")).TryGetValue (mKey, out string tempValue);
+		KeyValueFile.Read (FilePath).TryGetValue (mKey, out string tempValue);
 		return tempValue;
 	}
 
 	public static void SetString (string mKey, string mValue)
 	{
-		Dictionary<string, string> tempValues = KeyValueFile.Read (Path.Combine (folder, "Cloud.txt"));
+		Dictionary<string, string> tempValues = KeyValueFile.Read (FilePath);
 		tempValues [mKey] = mValue;
-		KeyValueFile.Write (Path.Combine (folder, "Cloud.txt"), tempValues);
+		KeyValueFile.Write (FilePath, tempValues);
 	}
 }
 
