@@ -1094,6 +1094,10 @@ public class PlayerController : MonoBehaviour {
                         // rock
                         for (int i_rock = stoneMangerList.Count - 1; i_rock >= 0; i_rock--) {
                             BlockManager myRockManager = stoneMangerList [i_rock];
+                            // A stone taken in a match stays in the list, as its index is its id.
+                            if (!myRockManager) {
+                                continue;
+                            }
                             tempPos = myRockManager.transform.localPosition;
                             tempPos.z += (myRockManager.itemActionDiretion) * tempSpeedBlockRun;
                             if ((myRockManager.itemActionDiretion < 0 && tempPos.z < gameDrawMinZ [1]) || (myRockManager.itemActionDiretion > 0 && tempPos.z > gameDrawMinZ [0])) {

@@ -170,7 +170,8 @@ namespace UnityEngine
 	public class Component : Object
 	{
 		public GameObject gameObject { get; internal set; }
-		public Transform transform { get { return gameObject.transform; } }
+		// As in Unity, a destroyed component's transform can't be reached.
+		public Transform transform { get { return destroyed ? throw new InvalidOperationException (GetType ().Name + " has been destroyed") : gameObject.transform; } }
 		public string tag { get { return gameObject.tag; } }
 
 		public override string name {
