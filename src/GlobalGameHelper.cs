@@ -110,13 +110,12 @@ public class GlobalGameHelper : MonoBehaviour
 
 			Vector3 cameraRotation = Camera.main.transform.localRotation.eulerAngles;
 			
-			// Rotate applies relative angles, so rotating by the target minus the current angles
-			// lands on roughly (30, 180, 0).
+			// Adding the target minus the current angles lands on (30, 180, 0).
 			cameraRotation.x = 30 - cameraRotation.x;
 			cameraRotation.y = 180 - cameraRotation.y;
 			cameraRotation.z = 0 - cameraRotation.z;
 
-			Camera.main.transform.Rotate(cameraRotation);
+			Camera.main.transform.localEulerAngles += cameraRotation;
 		}
 
 		_height = cameraPosition.y * 2;

@@ -79,6 +79,9 @@ public class GameTests
 		Assert.Equal (tempHelper.colors [GlobalGameHelper.colorId], Player.bgPanel0.GetComponent<UnityEngine.UI.Image> ().color);
 		Assert.Equal (1920f / 1080 * 1024, GlobalGameHelper._uiHeight, 2);
 		Assert.Equal (new Vector3 (30, 180, 0).ToString (), Camera.main.transform.localEulerAngles.ToString ());
+		Camera.main.transform.localEulerAngles = new Vector3 (10, 0, 0);
+		GlobalGameHelper.SetCamera ();
+		Assert.Equal (new Vector3 (30, 180, 0).ToString (), Camera.main.transform.localEulerAngles.ToString ());
 
 		Launch ();
 		Assert.Same (tempHelper, GlobalGameHelper.instance);
