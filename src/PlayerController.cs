@@ -387,7 +387,7 @@ public class PlayerController : MonoBehaviour {
                 tempLength = (-gameDrawAreaList [tempAreaId].length2) + tempFrontAngleLength + 5 + tempMarginStickEnd / 2;
                 tempLengthSum = 0;
                 while (tempLength > gameDrawAreaList [tempAreaId].length2) {
-                    tempLength = tempLength - gameDrawAreaList [tempAreaId].length;
+                    tempLength = tempLength - gameDrawAreaList [tempAreaId].length2 - gameDrawAreaList [tempAreaId + 1].length2;
                     tempAreaId ++;
                 }
 

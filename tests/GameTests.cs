@@ -132,6 +132,14 @@ public class GameTests
 		Assert.True (tempSegments.Count > 1);
 		Transform tempCliff = Under (Player.stickObject.transform.parent).First (tempItem => tempItem.name == "Cliff(Clone)" && tempItem.GetComponent<MeshRenderer> ().material.color.b == 1);
 		Assert.True (Player.stickObject.transform.localPosition.z >= tempCliff.localPosition.z);
+
+		// Level 3's first segment is shorter than the stones' lead, so they start 12 units along
+		// the track, in the second segment.
+		Launch ("LevelData_1=3,3,0");
+		Run ("start", "wait 0.1");
+		Transform tempFirst = Player.groundParent.transform.GetChild (0), tempSecond = Player.groundParent.transform.GetChild (1);
+		float tempStart = 12 - tempFirst.Find ("Floor").localScale.z - tempSecond.Find ("Floor").localScale.z / 2;
+		Assert.Equal (tempStart, Items ("Stone").Where (tempStone => tempStone.transform.parent == tempSecond).Min (tempStone => tempStone.transform.localPosition.z), 3);
 	}
 
 	[Fact]
