@@ -290,11 +290,6 @@ namespace UnityEngine
 			Vector3 tempPoint = Quaternion.Inverse (localRotation) * (mPoint - localPosition);
 			return new Vector3 (tempPoint.x / localScale.x, tempPoint.y / localScale.y, tempPoint.z / localScale.z);
 		}
-
-		public void Rotate (Vector3 mEulers)
-		{
-			localRotation = localRotation * Quaternion.Euler (mEulers);
-		}
 	}
 
 	public static class Host
