@@ -137,7 +137,7 @@ public class PlayerController : MonoBehaviour {
         stickUnlocked = PlayerPrefs.GetString ("StickUnlocked", ",0,");
         stickIdArray = stickUnlocked.Split (',');
 
-        ScoreManager.ScoreUpdated = new System.Action<int>(GameScoreUpdated);
+        ScoreManager.ScoreUpdated = GameScoreUpdated;
 	}
 
     private void GameScoreUpdated(int mScore) {
@@ -246,7 +246,7 @@ public class PlayerController : MonoBehaviour {
     public void GameDrawArea () {
         gameDrawAreaList.Clear ();
         if (world == 0 || gameMode > 0) {
-            GameAreaInfo tempArea = GameDrawOneArea (0, 40, -15, 8);
+            GameDrawOneArea (0, 40, gameDrawMaxZ [1], gameDrawMaxZ [0]);
         } else {
             // random
             float tempMaxNum = 100000;
@@ -666,11 +666,11 @@ public class PlayerController : MonoBehaviour {
         if (mId < stoneMangerList.Count && stoneMangerList[mId] && stoneMangerList[mId].gameObject) {
             stoneMangerList [mId].itemStatus = -1;
 
-			ParticleSystem myBlock = Instantiate (stoneEffectPrefab) as ParticleSystem;
-			myBlock.transform.SetParent (groundParent.transform, false);
-            myBlock.transform.localPosition = stoneMangerList[mId].transform.localPosition;
+			ParticleSystem mEffectObject = Instantiate (stoneEffectPrefab) as ParticleSystem;
+			mEffectObject.transform.SetParent (groundParent.transform, false);
+            mEffectObject.transform.localPosition = stoneMangerList[mId].transform.localPosition;
 
-			Destroy (myBlock.gameObject, 6);
+			Destroy (mEffectObject.gameObject, 6);
             Destroy (stoneMangerList [mId].gameObject);
 		}
 
@@ -1041,7 +1041,7 @@ public class PlayerController : MonoBehaviour {
             instance = this;
         }
 
-		if (!MainController.instance || SceneManager.GetActiveScene ().name.ToString () != "MainScene") {
+		if (!MainController.instance || SceneManager.GetActiveScene ().name != "MainScene") {
 			return;
 		}
 
