@@ -133,7 +133,7 @@ public class GlobalGameHelper : MonoBehaviour
 		// gives 1920/1080*1024, about 1820.
 		_uiHeight = _pixelHeight / _pixelWidth * _uiWidth;
 		_uiHeight2 = _uiHeight / 2;
-		_uiScale = 1024f / _pixelWidth;
+		_uiScale = _uiWidth / _pixelWidth;
 
 	}
 
@@ -144,7 +144,7 @@ public class GlobalGameHelper : MonoBehaviour
 		string[] typeStr = {",0,", ",5,6,7,8,9,10,12,", ",-1,", ",1,2,3,4,11,"};
 		string mStr = "," + mId.ToString() + ",";
 
-		for(int i = 0; i < 4; i ++)
+		for(int i = 0; i < typeStr.Length; i ++)
 		{
 			if(typeStr[i].IndexOf(mStr) > -1)
 			{
